@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -85,7 +84,7 @@ namespace GirlfriendVSBoyfriend
     protected override void LoadContent()
     {
       spriteBatch = new SpriteBatch(GraphicsDevice);
-      smallTarget = new RenderTarget2D(GraphicsDevice, MaxViewX, MaxViewY, 1, SurfaceFormat.Color, RenderTargetUsage.PreserveContents);
+      smallTarget = new RenderTarget2D(GraphicsDevice, MaxViewX, MaxViewY, false, SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);
 
       TitleSafe = GetTitleSafeArea(0.8f);
 
@@ -164,12 +163,9 @@ namespace GirlfriendVSBoyfriend
 
       backgroundManager.Draw(spriteBatch, graphics, smallTarget);
 
-      GraphicsDevice.SetRenderTarget(0, smallTarget);
-      GraphicsDevice.SamplerStates[0].MagFilter = TextureFilter.Point;
-      GraphicsDevice.SamplerStates[0].MinFilter = TextureFilter.Point;
-      GraphicsDevice.SamplerStates[0].MipFilter = TextureFilter.Point;
+      GraphicsDevice.SetRenderTarget(smallTarget);
 
-      spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+      spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null);
 
       if (introManager.isFinished)
         worldManager.Draw(spriteBatch);
@@ -179,17 +175,14 @@ namespace GirlfriendVSBoyfriend
 
       spriteBatch.End();
 
-      GraphicsDevice.SetRenderTarget(0, null);
+      GraphicsDevice.SetRenderTarget(null);
 
-      Texture2D texture = smallTarget.GetTexture();
+      Texture2D texture = smallTarget;
 
 
       GraphicsDevice.Clear(Color.Black);
 
-      spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
-      GraphicsDevice.SamplerStates[0].MagFilter = TextureFilter.Point;
-      GraphicsDevice.SamplerStates[0].MinFilter = TextureFilter.Point;
-      GraphicsDevice.SamplerStates[0].MipFilter = TextureFilter.Point;
+      spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null);
 
       Rectangle viewRect = viewer.viewRect;
       viewRect.Offset((int)Math.Floor(viewer.viewOffset.X), (int)Math.Floor(viewer.viewOffset.Y)); 

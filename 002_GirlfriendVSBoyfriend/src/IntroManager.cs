@@ -122,7 +122,7 @@ namespace GirlfriendVSBoyfriend
 
     public void LoadContent(Microsoft.Xna.Framework.Game game )
     {
-      introTarget = new RenderTarget2D(game.GraphicsDevice, Game1.MaxViewX, Game1.MaxViewY, 1, SurfaceFormat.Color, RenderTargetUsage.PreserveContents);
+      introTarget = new RenderTarget2D(game.GraphicsDevice, Game1.MaxViewX, Game1.MaxViewY, false, SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);
       spriteSheet = game.Content.Load<SpriteSheet>("IntroSheet");
 
       title = NewIntroItem(titleStart, IntroType.Title, false);
@@ -490,19 +490,19 @@ namespace GirlfriendVSBoyfriend
         // end and restart so the title looks right
         spriteBatch.End();
 
-        graphics.GraphicsDevice.SetRenderTarget(0, introTarget);
+        graphics.GraphicsDevice.SetRenderTarget(introTarget);
         graphics.GraphicsDevice.Clear(Color.Black);
-        Texture2D texture = target.GetTexture();
-        spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+        Texture2D texture = target;
+        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null);
 
         spriteBatch.Draw(texture, new Vector2(), null, displayColor);
         title.Draw(spriteBatch);
 
         spriteBatch.End();
-        graphics.GraphicsDevice.SetRenderTarget(0, target);
+        graphics.GraphicsDevice.SetRenderTarget(target);
         graphics.GraphicsDevice.Clear(Color.Black);
-        texture = introTarget.GetTexture();
-        spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+        texture = introTarget;
+        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null);
 
         spriteBatch.Draw(texture, new Vector2(), null, Color.White);
       }

@@ -61,7 +61,7 @@ namespace GirlfriendVSBoyfriend
                     this.backgroundManager.UpdateColors(this.timeElapsedMS);
                 }
 
-                if (this.timeList.TryGetNextEntry(dt, ref entry))
+                if (this.timeList.TryGetNextEntry(dt, out entry))
                 {
                     switch ((TimeEventObject.TimeEventType)Enum.Parse(typeof(TimeEventObject.TimeEventType), entry.type))
                     {

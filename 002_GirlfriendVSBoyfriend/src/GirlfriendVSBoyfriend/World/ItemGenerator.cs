@@ -378,7 +378,7 @@ namespace GirlfriendVSBoyfriend
             float s = 80 * entry.speedFactor;
             float rotationS = -180 * entry.speedRotationFactor;
             float a = entry.acceleration;
-            float x = (float)Math.Floor(-spriteSheet.SourceRectangle(spriteSheet.GetAnimation(entry.typePickup).frames[0]).Width) + backgroundManager.GroundOffset;
+            float x = (float)Math.Floor((double)-spriteSheet.SourceRectangle(spriteSheet.GetAnimation(entry.typePickup).frames[0]).Width) + backgroundManager.GroundOffset;
             float y = GroundY - (int)Math.Floor(spriteSheet.SourceRectangle(spriteSheet.GetAnimation(entry.typePickup).frames[0]).Height / 2f);
 
             List<ThrowingItem.ItemDelegate> d = delegatesLookup[type];

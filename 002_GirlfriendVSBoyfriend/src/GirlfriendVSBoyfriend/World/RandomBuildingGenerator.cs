@@ -8,14 +8,15 @@ namespace GirlfriendVSBoyfriend
     {
         public enum BuildingSetType
         {
-            Start, Level1, Level2, Level3, Level4, Level5, End, Sports, Fruit, Fish
+            Start, Level1, Level2, Level3, Level4, Level5, End, Sports, Fruit, Fish,
+            Diner, Cafe, SportsHard, Random, SportsOnly, FruitOnly, FishOnly
         };
         
         Random random;
         List<BackgroundManager.BuildingType> buildingTypes;
         Dictionary<string, List<BackgroundManager.BuildingType>> buildingLookup;
 
-        public RandomBuildingGenerator(BackgroundManager.BuildingType[] types)
+        public RandomBuildingGenerator(params BackgroundManager.BuildingType[] types)
         {
             random = new Random();
             buildingTypes = new List<BackgroundManager.BuildingType>();
@@ -27,7 +28,7 @@ namespace GirlfriendVSBoyfriend
             buildingLookup.Add(BuildingSetType.Start.ToString(), buildingTypes);
         }
 
-        public void AddSet(BuildingSetType setType, BackgroundManager.BuildingType[] types)
+        public void AddSet(BuildingSetType setType, params BackgroundManager.BuildingType[] types)
         {
             List<BackgroundManager.BuildingType> bt = new List<BackgroundManager.BuildingType>();
             foreach (BackgroundManager.BuildingType type in types)

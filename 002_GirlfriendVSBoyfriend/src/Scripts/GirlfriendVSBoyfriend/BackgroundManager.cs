@@ -95,8 +95,8 @@ namespace GirlfriendVSBoyfriend
         public void LoadContent(Microsoft.Xna.Framework.Game game)
         {
             this.backgroundTarget = new RenderTarget2D(game.GraphicsDevice,
-                256, 192, 1,
-                SurfaceFormat.Color, RenderTargetUsage.PreserveContents);
+                256, 192, false,
+                SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);
             this.spriteSheet = game.Content.Load<SpriteSheet>("BackgroundAnimationsSheet");
             this.spriteSheetBuildings = game.Content.Load<SpriteSheet>("BackgroundBuildingsSheet");
             this.spriteSheetTrees = game.Content.Load<SpriteSheet>("TreeSheet");
@@ -378,9 +378,9 @@ namespace GirlfriendVSBoyfriend
 
         public void Draw(SpriteBatch spriteBatch, GraphicsDeviceManager graphics, RenderTarget2D target)
         {
-            graphics.GraphicsDevice.SetRenderTarget(0, this.backgroundTarget);
+            graphics.GraphicsDevice.SetRenderTarget(this.backgroundTarget);
             graphics.GraphicsDevice.Clear(this.backgroundColor);
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null);
             if (this.skyItem != null)
             {
                 this.skyItem.Draw(spriteBatch);
@@ -394,9 +394,9 @@ namespace GirlfriendVSBoyfriend
             }
             this.DrawGround2(spriteBatch);
             spriteBatch.End();
-            graphics.GraphicsDevice.SetRenderTarget(0, target);
-            Texture2D texture = this.backgroundTarget.GetTexture();
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            graphics.GraphicsDevice.SetRenderTarget(target);
+            Texture2D texture = this.backgroundTarget;
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null);
             spriteBatch.Draw(texture, new Vector2(), null, this.displayColor);
             spriteBatch.End();
         }

@@ -6,11 +6,9 @@ using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Storage;
 
 namespace GirlfriendVSBoyfriend
 {
@@ -107,7 +105,7 @@ namespace GirlfriendVSBoyfriend
     
         public override void Initialize()
         {
-            string scorePathName = Path.Combine(StorageContainer.TitleLocation, scoreFileName);
+            string scorePathName = Path.Combine(AppContext.BaseDirectory, scoreFileName);
 
             if (!File.Exists(scorePathName))
                 CreateHighScores(scoreFileName);
@@ -123,7 +121,7 @@ namespace GirlfriendVSBoyfriend
         {
             ScoreData[] data;
 
-            string TheFile = Path.Combine(StorageContainer.TitleLocation, fileName);
+            string TheFile = Path.Combine(AppContext.BaseDirectory, fileName);
             FileStream fs = File.Open(TheFile, FileMode.OpenOrCreate, FileAccess.Read);
 
             try
@@ -148,7 +146,7 @@ namespace GirlfriendVSBoyfriend
 
         private void CreateHighScores(string fileName)
         {
-            string TheFile = Path.Combine(StorageContainer.TitleLocation, fileName);
+            string TheFile = Path.Combine(AppContext.BaseDirectory, fileName);
             FileStream fs = File.Open(TheFile, FileMode.OpenOrCreate);
 
             try
@@ -165,7 +163,7 @@ namespace GirlfriendVSBoyfriend
 
         private void SaveHighScores(string fileName)
         {
-            string TheFile = Path.Combine(StorageContainer.TitleLocation, fileName);
+            string TheFile = Path.Combine(AppContext.BaseDirectory, fileName);
             FileStream fs = File.Open(TheFile, FileMode.Truncate);
 
             try
@@ -308,11 +306,8 @@ namespace GirlfriendVSBoyfriend
 
         public override void Draw(GameTime gameTime)
         {
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null);
 
-            spriteBatch.GraphicsDevice.SamplerStates[0].MagFilter = TextureFilter.Point;
-            spriteBatch.GraphicsDevice.SamplerStates[0].MinFilter = TextureFilter.Point;
-            spriteBatch.GraphicsDevice.SamplerStates[0].MipFilter = TextureFilter.Point;
             
             spriteBatch.DrawString(spriteFont, title, new Vector2(20, 10), Color.Black);
             spriteBatch.DrawString(spriteFont, title, new Vector2(22, 12), Color.Wheat);
