@@ -70,6 +70,7 @@ namespace GirlfriendVSBoyfriend
       itemGenerator = new ItemGenerator(worldManager, backgroundManager);
       Components.Add(timeManager);
       Components.Add(statusDisplay);
+      Components.Add(new FrameRateCounter(this));
     }
 
     protected override void Initialize()
