@@ -84,7 +84,7 @@ namespace GirlfriendVSBoyfriend
             List<ScoreData> scoreList = new List<ScoreData>();
 
             for (int i = 0; i < 10; i++)
-                scoreList.Add(new ScoreData(RandomThreeName(), (i * 20000) + 10000));
+                scoreList.Add(new ScoreData(RandomThreeName(), ((9 - i) * 20000) + 10000));
 
             scores = scoreList.ToArray();
 
