@@ -162,7 +162,7 @@ namespace GirlfriendVSBoyfriend.Tests
                 time.Reset();
                 time.isRunning = true;
 
-                for (int elapsed = 100; time.isRunning && elapsed <= Game1.TotalTime + 100; elapsed += 100)
+                for (int elapsed = 100; elapsed <= Game1.TotalTime + 100; elapsed += 100)
                 {
                     time.Update(new GameTime(TimeSpan.FromMilliseconds(elapsed), step));
                     if (!time.isRunning)
