@@ -53,7 +53,7 @@ namespace GirlfriendVSBoyfriend.Tests
         }
 
         [Fact]
-        public void RandomItemGenerator_GivesItemsOfTheBuildingsCategory_TheSetItemFirst_AndKeyNotFoundForAnUnknownCategory()
+        public void RandomItemGenerator_GivesItemsOfTheBuildingsCategory_NeverAPresent_TheSetItemFirst_AndKeyNotFoundForAnUnknownCategory()
         {
             ItemLookup lookup = Load<ItemLookup>("ThrowingLookup");
             RandomItemGenerator generator = new RandomItemGenerator(lookup);
@@ -62,8 +62,10 @@ namespace GirlfriendVSBoyfriend.Tests
             {
                 for (int i = 0; i < 50; i++)
                 {
-                    string[] categories = lookup.GetEntry(generator.Next(category)).categories;
+                    string item = generator.Next(category);
+                    string[] categories = lookup.GetEntry(item).categories;
                     Assert.True(categories.Length == 0 || categories.Contains(category), category);
+                    Assert.NotEqual("Present", item);
                 }
             }
             generator.SetNext("Present");
