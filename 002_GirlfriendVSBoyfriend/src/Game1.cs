@@ -42,6 +42,7 @@ namespace GirlfriendVSBoyfriend
     PresentHandler presentHandler;
 
     bool isButtonHeld = false;
+    bool isFullScreenKeyHeld = false;
 
     public Game1()
     {
@@ -111,9 +112,15 @@ namespace GirlfriendVSBoyfriend
         this.Exit();
       else if (Keyboard.GetState(PlayerIndex.One).IsKeyDown(Keys.F))
       {
-        graphics.IsFullScreen = !graphics.IsFullScreen;
-        graphics.ApplyChanges();
+        if (!isFullScreenKeyHeld)
+        {
+          graphics.IsFullScreen = !graphics.IsFullScreen;
+          graphics.ApplyChanges();
+          isFullScreenKeyHeld = true;
+        }
       }
+      else
+        isFullScreenKeyHeld = false;
 
       if (introManager.isFinished)
       {

@@ -228,7 +228,7 @@ namespace GirlfriendVSBoyfriend.Tests
         }
 
         [Fact]
-        public void Keys_FTogglesFullScreen_EscapeQuits()
+        public void Keys_FTogglesFullScreenOncePerPress_EscapeQuits()
         {
             using (RunningGame game = new RunningGame())
             {
@@ -239,6 +239,11 @@ namespace GirlfriendVSBoyfriend.Tests
                 game.Hold(Keys.F);
                 game.Step();
                 Assert.True(graphics.IsFullScreen);
+                game.Step();
+                Assert.True(graphics.IsFullScreen);
+                game.Hold();
+                game.Step();
+                game.Hold(Keys.F);
                 game.Step();
                 Assert.False(graphics.IsFullScreen);
 
