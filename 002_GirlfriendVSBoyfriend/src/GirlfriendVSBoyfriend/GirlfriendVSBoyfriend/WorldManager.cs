@@ -252,7 +252,6 @@ namespace GirlfriendVSBoyfriend
                     item.Rotate(dt * -360);
                 }
                 else if (item.isHit) {
-                    item.Update(dt);
                     item.MoveXY(dt * -70, dt * -70);
                 }
                 else {

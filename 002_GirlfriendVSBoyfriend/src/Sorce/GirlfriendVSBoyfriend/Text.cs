@@ -74,7 +74,7 @@ namespace GirlfriendVSBoyfriend
                     break;
                 case TextType.FlashingAndSwooshing:
                     currentColor = Color.Lerp(Color.Black, color, flashAmount);
-                    float swooshInTimeLeft = (lifeTime - lifeTimeHalf) / lifeTimeHalf * 200 * dt;
+                    float swooshInTimeLeft = (lifeTime - lifeTimeHalf) / lifeTimeHalf * 200 / 60.0f;
                     currentPosition.Y = position.Y + (float)Math.Pow((double)swooshInTimeLeft ,5);
                     break;
             }

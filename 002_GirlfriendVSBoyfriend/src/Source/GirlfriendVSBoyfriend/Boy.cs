@@ -282,11 +282,11 @@ namespace GirlfriendVSBoyfriend
             }
             else if (shootCount > 0 && shootCooldown <= 0.0f)
             {
-                shootCooldown += 0.5f;
-                shootCount--;
-                worldManager.OtherText("W.SEEDS", shootCount, 5, Color.Violet);
                 if (ChangeState(BoyState.BlockingWatermelon))
                 {
+                    shootCooldown += 0.5f;
+                    shootCount--;
+                    worldManager.OtherText("W.SEEDS", shootCount, 5, Color.Violet);
                     worldManager.ShootSeed();
                 }
             }
@@ -411,6 +411,7 @@ namespace GirlfriendVSBoyfriend
             {
                 case BoySpecialState.Normal:
                     specialItem = null;
+                    worldManager.ZoomReset();
                     break;
                 
                 case BoySpecialState.Cat:
