@@ -45,7 +45,7 @@ namespace GirlfriendVSBoyfriend.Tests
                 Assert.True(list.TryGetNextEntry(16, out entry));
                 Assert.Equal("BackgroundBuilding Start", entry.type + " " + entry.content);
 
-                Assert.False(list.TryGetNextEntry(19999, out entry));
+                Assert.False(list.TryGetNextEntry(20000 - 16 - 16 - 1, out entry));
                 Assert.Null(entry);
                 Assert.True(list.TryGetNextEntry(1, out entry));
                 Assert.Equal("ThrowingItem Present", entry.type + " " + entry.content);

@@ -50,7 +50,7 @@ namespace TimedEventListRuntime
 				value = timeQueue.Dequeue();
 
 				if (timeQueue.Count > 0)
-					nextTime = timeQueue.Peek().nextTime;
+					nextTime += timeQueue.Peek().nextTime;
 				else
 					nextTime = 0;
 
