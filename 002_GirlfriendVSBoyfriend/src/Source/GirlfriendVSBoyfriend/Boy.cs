@@ -240,7 +240,6 @@ namespace GirlfriendVSBoyfriend
                 if ((specialStep -= dt) < 0.0f)
                 {
                     ChangeSpecialState(BoySpecialState.Normal);
-                    worldManager.ZoomReset();
                 }
             }
 
