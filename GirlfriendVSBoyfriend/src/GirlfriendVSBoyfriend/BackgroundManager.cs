@@ -25,7 +25,7 @@ namespace GirlfriendVSBoyfriend
         public bool isColorSet = false;
 
         private float buildingStartX = 276;
-        private float itemStartX = 256;
+        private float itemStartX = Game1.MaxViewX;
         public const float BackgroundStartY = 138;
         public const float BuildingBottomY = 154;
         private List<BackgroundItem> backgroundItems;
@@ -67,10 +67,10 @@ namespace GirlfriendVSBoyfriend
             this.random = new Random();
             effectItems = new List<EffectItem>();
 
-            groundPosition1 = new Vector2(0, 154);
+            groundPosition1 = new Vector2(0, BuildingBottomY);
             groundPosition2 = new Vector2(0, 168);
 
-            this.groundSpeed = 40;
+            this.groundSpeed = Game1.SlideSpeedPerSecond;
 
             this.randomBuildingGenerator = new RandomBuildingGenerator(BuildingType.Cafe, BuildingType.Diner);
             this.randomBuildingGenerator.AddSet(RandomBuildingGenerator.BuildingSetType.Diner
@@ -95,7 +95,7 @@ namespace GirlfriendVSBoyfriend
         public void LoadContent(Microsoft.Xna.Framework.Game game)
         {
             this.backgroundTarget = new RenderTarget2D(game.GraphicsDevice,
-                256, 192, false,
+                Game1.MaxViewX, Game1.MaxViewY, false,
                 SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);
             this.spriteSheet = game.Content.Load<SpriteSheet>("BackgroundAnimationsSheet");
             this.spriteSheetBuildings = game.Content.Load<SpriteSheet>("BackgroundBuildingsSheet");
@@ -133,7 +133,7 @@ namespace GirlfriendVSBoyfriend
 
         public void ResetGroundSpeed()
         {
-            this.groundSpeed = 40;
+            this.groundSpeed = Game1.SlideSpeedPerSecond;
         }
 
         public void Reset()
@@ -143,7 +143,7 @@ namespace GirlfriendVSBoyfriend
             this.randomBuildingGenerator.Reset();
             this.buildings.Clear();
             this.trees.Clear();
-            this.buildingStartX = 256 + 20;
+            this.buildingStartX = Game1.MaxViewX + 20;
             for (int i = 0; i < 3; ++i)
             {
                 this.NewBuilding();
@@ -151,13 +151,13 @@ namespace GirlfriendVSBoyfriend
             }
 
             this.backgroundItems.Clear();
-            this.itemStartX = 256;
+            this.itemStartX = Game1.MaxViewX;
             for (int i = 0; i < 3; ++i)
             {
                 this.NewBackgroundItem();
             }
 
-            this.groundSpeed = 40;
+            this.groundSpeed = Game1.SlideSpeedPerSecond;
         }
 
         public void Update(float dt)
@@ -241,7 +241,7 @@ namespace GirlfriendVSBoyfriend
                     --treeCount;
                     TreeItem tree = this.trees[treeCount];
                     tree.SetX(x);
-                    if (tree.position.X - tree.origin.X > 256)
+                    if (tree.position.X - tree.origin.X > Game1.MaxViewX)
                     {
                         this.trees.RemoveAt(treeCount);
                     }
@@ -251,7 +251,7 @@ namespace GirlfriendVSBoyfriend
                     --buildingCount;
                     BuildingItem building = this.buildings[buildingCount];
                     building.SetX((float)Math.Floor(building.origin.X) + x);
-                    if (building.position.X - building.origin.X > 256)
+                    if (building.position.X - building.origin.X > Game1.MaxViewX)
                     {
                         this.buildings.RemoveAt(buildingCount);
                     }
@@ -294,7 +294,7 @@ namespace GirlfriendVSBoyfriend
                 BackgroundItem item = this.backgroundItems[i];
                 item.Update(dt);
                 item.SetX(x + 50);
-                if (item.position.X - item.origin.X > 256)
+                if (item.position.X - item.origin.X > Game1.MaxViewX)
                 {
                     this.backgroundItems.RemoveAt(i);
                 }
@@ -408,7 +408,7 @@ namespace GirlfriendVSBoyfriend
             {
                 spriteBatch.Draw(this.groundTexture1, new Vector2((float)Math.Floor(this.groundPosition1.X - this.groundTexture1.Width), (float)Math.Floor(this.groundPosition1.Y)), Color.White);
             }
-            if (this.groundPosition1.X + this.groundTexture1.Width < 256)
+            if (this.groundPosition1.X + this.groundTexture1.Width < Game1.MaxViewX)
             {
                 spriteBatch.Draw(this.groundTexture1, new Vector2((float)Math.Floor(this.groundPosition1.X + this.groundTexture1.Width), (float)Math.Floor(this.groundPosition1.Y)), Color.White);
             }
@@ -421,7 +421,7 @@ namespace GirlfriendVSBoyfriend
             {
                 spriteBatch.Draw(this.groundTexture2, new Vector2((float)Math.Floor(this.groundPosition2.X - this.groundTexture2.Width), (float)Math.Floor(this.groundPosition2.Y)), Color.White);
             }
-            if (this.groundPosition2.X + this.groundTexture2.Width < 256)
+            if (this.groundPosition2.X + this.groundTexture2.Width < Game1.MaxViewX)
             {
                 spriteBatch.Draw(this.groundTexture2, new Vector2((float)Math.Floor(this.groundPosition2.X + this.groundTexture2.Width), (float)Math.Floor(this.groundPosition2.Y)), Color.White);
             }

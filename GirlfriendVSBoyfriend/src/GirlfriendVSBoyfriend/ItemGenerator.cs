@@ -375,8 +375,8 @@ namespace GirlfriendVSBoyfriend
             int attack = entry.attack;
             int score = entry.score;
             float r = entry.rotation;
-            float s = 80 * entry.speedFactor;
-            float rotationS = -180 * entry.speedRotationFactor;
+            float s = ThrowingItem.speedThrownPerSecond * entry.speedFactor;
+            float rotationS = ThrowingItem.rotationPerSecond * entry.speedRotationFactor;
             float a = entry.acceleration;
             float x = (float)Math.Floor((double)-spriteSheet.SourceRectangle(spriteSheet.GetAnimation(entry.typePickup).frames[0]).Width) + backgroundManager.GroundOffset;
             float y = GroundY - (int)Math.Floor(spriteSheet.SourceRectangle(spriteSheet.GetAnimation(entry.typePickup).frames[0]).Height / 2f);
@@ -398,8 +398,8 @@ namespace GirlfriendVSBoyfriend
             item.typeThrow = entry.typeThrow;
             item.attack = entry.attack;
             item.score = entry.score;
-            item.throwingSpeed = 80 * entry.speedFactor;
-            item.throwingSpeedRotation = -180 * entry.speedRotationFactor;
+            item.throwingSpeed = ThrowingItem.speedThrownPerSecond * entry.speedFactor;
+            item.throwingSpeedRotation = ThrowingItem.rotationPerSecond * entry.speedRotationFactor;
             item.accel = entry.acceleration;
             item.throwingRotation = entry.rotation;
             item.initialSpeed = item.throwingSpeed;

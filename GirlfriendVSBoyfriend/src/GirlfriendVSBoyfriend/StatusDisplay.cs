@@ -404,7 +404,7 @@ namespace GirlfriendVSBoyfriend
             otherDisplay = "";
             ScoreUpdate(0);
             LowestUpdate();
-            TimeUpdate(287000);
+            TimeUpdate(Game1.TotalTime);
             Clear();
         }
     }

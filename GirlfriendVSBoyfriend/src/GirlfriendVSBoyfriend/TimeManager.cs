@@ -46,7 +46,7 @@ namespace GirlfriendVSBoyfriend
                 int dt = (int)gameTime.ElapsedGameTime.TotalMilliseconds;
                 this.timeElapsedMS += dt;
 
-                if (this.timeElapsedMS > 287000)
+                if (this.timeElapsedMS > Game1.TotalTime)
                 {
                     this.statusDisplay.TimeUpdate(0);
                     if (this.worldManager != null)
@@ -57,7 +57,7 @@ namespace GirlfriendVSBoyfriend
                 }
                 else
                 {
-                    this.statusDisplay.TimeUpdate(287000 - this.timeElapsedMS);
+                    this.statusDisplay.TimeUpdate(Game1.TotalTime - this.timeElapsedMS);
                     this.backgroundManager.UpdateColors(this.timeElapsedMS);
                 }
 

@@ -97,7 +97,7 @@ namespace GirlfriendVSBoyfriend
         GameState gameState = GameState.Nothing;
         bool isBoyFocus = false;
 
-        public int score = 50000;
+        public int score = Game1.ScoreStart;
 
         List<ThrowingItem> items;
         List<SpecialItem> repelItems;
@@ -199,7 +199,7 @@ namespace GirlfriendVSBoyfriend
             }
 
             float distance = girl.position.X - boy.position.X;
-            if (gameState == GameState.Start && distance < 45 && !boy.IsDead()) {
+            if (gameState == GameState.Start && distance < Game1.GirlFinishDistance && !boy.IsDead()) {
                 presentHandler.Reset();
                 girl.Finish(boy.position);
                 speedFactor = 10/23f;
@@ -321,7 +321,7 @@ namespace GirlfriendVSBoyfriend
             return IsOnScreen(item.GetPositionRect(-2));
         }
         bool IsOnScreen(Rectangle itemRect) {
-            return itemRect.Right > 0 && itemRect.Left < 286 && itemRect.Bottom > 0 && itemRect.Top < 192;
+            return itemRect.Right > 0 && itemRect.Left < 286 && itemRect.Bottom > 0 && itemRect.Top < Game1.MaxViewY;
         }
 
         private Vector2 RandomVector() {
@@ -529,7 +529,7 @@ namespace GirlfriendVSBoyfriend
         public void ResetGame() {
             Reset();
             boy.lives = 5;
-            score = 50000;
+            score = Game1.ScoreStart;
             itemGenerator.Reset();
             presentHandler.FullReset();
             introManager.Reset();
