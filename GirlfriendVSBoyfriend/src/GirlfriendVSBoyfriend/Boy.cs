@@ -10,10 +10,8 @@ namespace GirlfriendVSBoyfriend
     public class Boy : AnimatedSpriteDrawable
     {
         private const float RunningSpeed = 45.0f;
-        private const float RunningSpicySpeed = 50.0f;
         private const float RunningFatSpeed = 30.0f;
         private const float BicycleAcceleration = 40.0f;
-        private const float RunningRaccoonSpeed = 15.0f;
 
         private WorldManager worldManager;
         private BackgroundManager backgroundManager;
@@ -86,11 +84,11 @@ namespace GirlfriendVSBoyfriend
         private BoyStateData currentStateData;
         private Dictionary<BoyState, BoyStateData> stateLookup;
 
-        public Boy(Vector2 pos, WorldManager im, BackgroundManager bm)
+        public Boy(Vector2 pos, WorldManager wm, BackgroundManager bm)
             : base(pos)
         {
             startPosition = pos;
-            worldManager = im;
+            worldManager = wm;
             backgroundManager = bm;
             currentStateData = new BoyStateData();
             stateLookup = new Dictionary<BoyState, BoyStateData>();
@@ -218,7 +216,7 @@ namespace GirlfriendVSBoyfriend
                 specialItem.SetXY(position.X-2, position.Y-20);
                 specialItem.Update(dt);
                 
-                worldManager.ZoomTo(specialItem.position + new Vector2(Boy.RunningRaccoonSpeed, Boy.RunningRaccoonSpeed), 80);
+                worldManager.ZoomTo(specialItem.position + new Vector2(15.0f, 15.0f), 80);
 
                 if ((specialStep -= dt) < 0.0f)
                 {
@@ -235,7 +233,7 @@ namespace GirlfriendVSBoyfriend
             }
             else if (currentSpecialState == BoySpecialState.CatOff || currentSpecialState == BoySpecialState.OctopusOff)
             {
-                specialItem.MoveXY(dt * Boy.RunningSpicySpeed, dt * Boy.RunningSpicySpeed);
+                specialItem.MoveXY(dt * 50.0f, dt * 50.0f);
                 specialItem.Update(dt);
                 if ((specialStep -= dt) < 0.0f)
                 {
@@ -590,7 +588,7 @@ namespace GirlfriendVSBoyfriend
 
         public void BallBlock(ThrowingItem item)
         {
-            if (++item.tempCount > 2)
+            if (++item.blockCount > 2)
             {
                 worldManager.BlockItem(item);
             }
@@ -603,7 +601,7 @@ namespace GirlfriendVSBoyfriend
 
         public void DogBlock(ThrowingItem item)
         {
-            if (item.throwingSpeed > 0 && ++item.tempCount > 1)
+            if (item.throwingSpeed > 0 && ++item.blockCount > 1)
             {
                 worldManager.BlockItem(item);
             }
@@ -627,7 +625,7 @@ namespace GirlfriendVSBoyfriend
 
         public void CrabBlock(ThrowingItem item)
         {
-            if (item.throwingSpeed > 0 && ++item.tempCount > 2)
+            if (item.throwingSpeed > 0 && ++item.blockCount > 2)
             {
                 worldManager.BlockItem(item);
             }

@@ -61,11 +61,11 @@ namespace GirlfriendVSBoyfriend
 
         private ThrowingItem tempItem = null;
 
-        public Girl(Vector2 pos, WorldManager im, BackgroundManager bm)
+        public Girl(Vector2 pos, WorldManager wm, BackgroundManager bm)
             : base(pos)
         {
             startPosition = pos;
-            worldManager = im;
+            worldManager = wm;
             backgroundManager = bm;
             stateLookup = new Dictionary<GirlState, GirlStateData>();
         }

@@ -31,7 +31,7 @@ namespace GirlfriendVSBoyfriend
         public bool isBlocked = false, isHit = false, isRemoved = false;
         public bool isBouncing = false;
 
-        public int tempCount;
+        public int blockCount;
             
         public ItemDelegate HitBoy, BlockBoy, ThrowGirl;
 
@@ -63,7 +63,7 @@ namespace GirlfriendVSBoyfriend
 
             throwingRotation = r;
 
-            tempCount = 0;
+            blockCount = 0;
 
             HitBoy = hb;
             BlockBoy = bb;

@@ -260,13 +260,13 @@ namespace GirlfriendVSBoyfriend
                     if (item.isBouncing)
                         item.UpdateBounce(dt);
 
-                    Rectangle bottleRect = item.GetPositionRect(-2);
+                    Rectangle itemPositionRect = item.GetPositionRect(-2);
 
-                    if (bottleRect.Left > boyHeadScreen-1) {
-                        if (boyPositionRect.Intersects(bottleRect))
+                    if (itemPositionRect.Left > boyHeadScreen-1) {
+                        if (boyPositionRect.Intersects(itemPositionRect))
                             boy.BlockItem(item);
                     }
-                    else if (boyPositionRect.Intersects(bottleRect))
+                    else if (boyPositionRect.Intersects(itemPositionRect))
                         boy.HitItem(item);
                 }
 
@@ -460,7 +460,7 @@ namespace GirlfriendVSBoyfriend
             BigText(name, text, 3, color);
         }
         public void BigText(string name, string text, float displayTime, Color color) {
-            statusDisplay.BigTextNew(name, text, displayTime, viewer.WorldToView(new Vector2(10, ShootingSpeed)).Y, color);
+            statusDisplay.BigTextNew(name, text, displayTime, viewer.WorldToView(new Vector2(10, 80)).Y, color);
         }
         public void SmallTextBoy(string name, string text, Color color) {
             statusDisplay.TextNew(name, text, 3, viewer.WorldToView(boy.position + new Vector2(-20, -20)), color, false, TextDisplayObject.TextType.FlashingAndFloating);
