@@ -92,7 +92,7 @@ namespace GirlfriendVSBoyfriend
             this.randomItemGenerator = new RandomBackgroundItemGenerator();
         }
 
-        public void LoadContent(Microsoft.Xna.Framework.Game game)
+        public void LoadContent(Game game)
         {
             this.backgroundTarget = new RenderTarget2D(game.GraphicsDevice,
                 Game1.MaxViewX, Game1.MaxViewY, false,
@@ -219,7 +219,6 @@ namespace GirlfriendVSBoyfriend
             if (this.explosionStep <= 0)
             {
                 this.explosionStep = this.random.Next(100) / 300f + 0.3f;
-                int count = (int)Math.Ceiling(this.explosionCount);
                 for (int i = 0; i < this.explosionCount; ++i)
                 {
                     this.AddEffect(new Vector2(this.random.Next(256), this.random.Next(256))
@@ -395,9 +394,8 @@ namespace GirlfriendVSBoyfriend
             this.DrawGround2(spriteBatch);
             spriteBatch.End();
             graphics.GraphicsDevice.SetRenderTarget(target);
-            Texture2D texture = this.backgroundTarget;
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null);
-            spriteBatch.Draw(texture, new Vector2(), null, this.displayColor);
+            spriteBatch.Draw(this.backgroundTarget, new Vector2(), null, this.displayColor);
             spriteBatch.End();
         }
 

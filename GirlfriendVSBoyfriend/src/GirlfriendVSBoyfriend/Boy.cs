@@ -96,7 +96,7 @@ namespace GirlfriendVSBoyfriend
 
         public void Initialize()
         {
-            foreach(BoyState state in BoyState.GetValues(typeof(BoyState)))
+            foreach(BoyState state in Enum.GetValues(typeof(BoyState)))
             {
                 AddStateData(state);
             }
@@ -106,12 +106,12 @@ namespace GirlfriendVSBoyfriend
 
         private void AddStateData(BoyState state)
         {
-            BoyStateData data = new BoyStateData(Boy.RunningSpeed, 0, Color.White, 0.0f, false, DefaultFinish);
+            BoyStateData data = new BoyStateData(RunningSpeed, 0, Color.White, 0.0f, false, DefaultFinish);
 
             switch (state)
             {
                 case BoyState.RunningFat:
-                    data.movingSpeed = Boy.RunningFatSpeed;
+                    data.movingSpeed = RunningFatSpeed;
                     data.stateStep = 3.0f;
                     data.finishHandler = RunningFatFinish;
                     break;
@@ -193,7 +193,7 @@ namespace GirlfriendVSBoyfriend
         {
             if (currentState == BoyState.RunningRaccoon || currentState == BoyState.RunningRaccoonDown)
             {
-                raccoonSpeed += (float)buttonReleaseCount * dt;
+                raccoonSpeed += buttonReleaseCount * dt;
                 if (raccoonSpeed > 60.0f) raccoonSpeed = 60.0f;
                 currentStateData.movingSpeed = raccoonSpeed;
             }
@@ -220,11 +220,11 @@ namespace GirlfriendVSBoyfriend
 
                 if ((specialStep -= dt) < 0.0f)
                 {
-                    if (currentSpecialState == Boy.BoySpecialState.Cat)
+                    if (currentSpecialState == BoySpecialState.Cat)
                     {
                         ChangeSpecialState(BoySpecialState.CatOff);
                     }
-                    else if (currentSpecialState == Boy.BoySpecialState.Octopus)
+                    else if (currentSpecialState == BoySpecialState.Octopus)
                     {
                         ChangeSpecialState(BoySpecialState.OctopusOff);
                     }
@@ -299,7 +299,7 @@ namespace GirlfriendVSBoyfriend
         
         public void RaccoonTail()
         {
-            foreach (BoyState state in BoyState.GetValues(typeof(BoyState)))
+            foreach (BoyState state in Enum.GetValues(typeof(BoyState)))
             {
                 if (state != BoyState.RunningRaccoon &&
                     state != BoyState.RunningRaccoonDown &&
@@ -311,7 +311,7 @@ namespace GirlfriendVSBoyfriend
                 }
             }
 
-            raccoonSpeed = Boy.RunningSpeed;
+            raccoonSpeed = RunningSpeed;
             buttonReleaseCount = -15;
             ChangeState(BoyState.RunningRaccoon);
             worldManager.BigText("boy", "RAPIDLY TAP\nTHE BUTTON!", Color.OrangeRed);
@@ -319,7 +319,7 @@ namespace GirlfriendVSBoyfriend
         
         public void RaccoonTailStop()
         {
-            foreach (BoyState state in BoyState.GetValues(typeof(BoyState)))
+            foreach (BoyState state in Enum.GetValues(typeof(BoyState)))
             {
                 if (state != BoyState.RunningRaccoon &&
                     state != BoyState.RunningRaccoonDown && 

@@ -185,16 +185,13 @@ namespace GirlfriendVSBoyfriend
 
       GraphicsDevice.SetRenderTarget(null);
 
-      Texture2D texture = smallTarget;
-
-
       GraphicsDevice.Clear(Color.Black);
 
       spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null);
 
       Rectangle viewRect = viewer.viewRect;
       viewRect.Offset((int)Math.Floor(viewer.viewOffset.X), (int)Math.Floor(viewer.viewOffset.Y)); 
-      spriteBatch.Draw(texture, TitleSafe, viewRect, worldManager.displayColor);
+      spriteBatch.Draw(smallTarget, TitleSafe, viewRect, worldManager.displayColor);
 
       spriteBatch.End();
 

@@ -72,7 +72,7 @@ namespace GirlfriendVSBoyfriend
 
         public void Initialize()
         {
-            foreach (GirlState gs in (GirlState[])Enum.GetValues(typeof(GirlState)))
+            foreach (GirlState gs in Enum.GetValues(typeof(GirlState)))
             {
                 InitStateData(gs);
             }
@@ -328,8 +328,7 @@ namespace GirlfriendVSBoyfriend
 
         public void LowThrow(ThrowingItem item)
         {
-            float check = ThrowLowY - (item.GetPositionRect(0).Height / 2);
-            item.SetY(check);
+            item.SetY(ThrowLowY - (item.GetPositionRect(0).Height / 2));
         }
 
         public void BaseballBatThrow(ThrowingItem item)

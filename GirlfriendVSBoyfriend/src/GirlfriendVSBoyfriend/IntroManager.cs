@@ -120,7 +120,7 @@ namespace GirlfriendVSBoyfriend
       worldManager = wm;
     }
 
-    public void LoadContent(Microsoft.Xna.Framework.Game game )
+    public void LoadContent(Game game )
     {
       introTarget = new RenderTarget2D(game.GraphicsDevice, Game1.MaxViewX, Game1.MaxViewY, false, SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);
       spriteSheet = game.Content.Load<SpriteSheet>("IntroSheet");
@@ -454,7 +454,7 @@ namespace GirlfriendVSBoyfriend
       {
         ChangeState(currentState + 1);
       }
-      else if ((int)currentState >= (int)IntroState.LadyWalking)
+      else if (currentState >= IntroState.LadyWalking)
       {
         speedFactor = 5;
 
@@ -492,19 +492,17 @@ namespace GirlfriendVSBoyfriend
 
         graphics.GraphicsDevice.SetRenderTarget(introTarget);
         graphics.GraphicsDevice.Clear(Color.Black);
-        Texture2D texture = target;
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null);
 
-        spriteBatch.Draw(texture, new Vector2(), null, displayColor);
+        spriteBatch.Draw(target, new Vector2(), null, displayColor);
         title.Draw(spriteBatch);
 
         spriteBatch.End();
         graphics.GraphicsDevice.SetRenderTarget(target);
         graphics.GraphicsDevice.Clear(Color.Black);
-        texture = introTarget;
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null);
 
-        spriteBatch.Draw(texture, new Vector2(), null, Color.White);
+        spriteBatch.Draw(introTarget, new Vector2(), null, Color.White);
       }
     }
 

@@ -234,7 +234,7 @@ namespace GirlfriendVSBoyfriend
             delegatesLookup = new Dictionary<ItemType, List<ThrowingItem.ItemDelegate>>();
         }
 
-        public void LoadContent(Microsoft.Xna.Framework.Game game)
+        public void LoadContent(Game game)
         {
             spriteSheet = game.Content.Load<SpriteSheet>("ThrowingSheet");
             itemLookup = game.Content.Load<ItemLookup>("ThrowingLookup");

@@ -106,7 +106,7 @@ namespace GirlfriendVSBoyfriend
         {
             worldManager = wm;
 
-            foreach (PresentType type in (PresentType[])Enum.GetValues(typeof(PresentType)))
+            foreach (PresentType type in Enum.GetValues(typeof(PresentType)))
                 InitLookup(type);
         }
 
@@ -189,12 +189,12 @@ namespace GirlfriendVSBoyfriend
                     float yDiff = 126f - present.position.Y;
 
                     if (Math.Abs(xDiff) < 1 && Math.Abs(yDiff) < 1)
-                        ChangeState((PresentState)((int)currentState + 1));
+                        ChangeState(currentState + 1);
                     else
                         present.MoveXY(xDiff * 5 * dt, yDiff * 5 * dt);
                 }
                 else if (timeStep > 0 && (timeStep -= dt) < 0)
-                    ChangeState((PresentState)((int)currentState + 1));
+                    ChangeState(currentState + 1);
             }
         }
 

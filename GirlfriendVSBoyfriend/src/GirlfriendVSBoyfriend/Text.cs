@@ -75,7 +75,7 @@ namespace GirlfriendVSBoyfriend
                 case TextType.FlashingAndSwooshing:
                     currentColor = Color.Lerp(Color.Black, color, flashAmount);
                     float swooshInTimeLeft = (lifeTime - lifeTimeHalf) / lifeTimeHalf * 200 / 60.0f;
-                    currentPosition.Y = position.Y + (float)Math.Pow((double)swooshInTimeLeft ,5);
+                    currentPosition.Y = position.Y + (float)Math.Pow(swooshInTimeLeft ,5);
                     break;
             }
 

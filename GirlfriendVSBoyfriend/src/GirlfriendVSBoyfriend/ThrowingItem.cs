@@ -59,7 +59,7 @@ namespace GirlfriendVSBoyfriend
 
             SetAnimation(typePickup);
 
-            bounceGroundY = ItemGenerator.GroundY - (int)(GetPositionRect(0).Height / 2) + 10;
+            bounceGroundY = ItemGenerator.GroundY - GetPositionRect(0).Height / 2 + 10;
 
             throwingRotation = r;
 

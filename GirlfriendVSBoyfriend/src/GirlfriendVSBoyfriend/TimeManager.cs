@@ -32,7 +32,7 @@ namespace GirlfriendVSBoyfriend
             base.Initialize();
         }
         
-        public void LoadContent(Microsoft.Xna.Framework.Game game)
+        public void LoadContent(Game game)
         {
             this.timeList = game.Content.Load<TimedEventList>("TimedEventList");
             this.timeList.Reset();
@@ -40,7 +40,6 @@ namespace GirlfriendVSBoyfriend
         
         public override void Update(GameTime gameTime)
         {
-            TimeEventEntry entry = default(TimeEventEntry);
             if (this.isRunning)
             {
                 int dt = (int)gameTime.ElapsedGameTime.TotalMilliseconds;
@@ -61,7 +60,7 @@ namespace GirlfriendVSBoyfriend
                     this.backgroundManager.UpdateColors(this.timeElapsedMS);
                 }
 
-                if (this.timeList.TryGetNextEntry(dt, out entry))
+                if (this.timeList.TryGetNextEntry(dt, out TimeEventEntry entry))
                 {
                     switch ((TimeEventObject.TimeEventType)Enum.Parse(typeof(TimeEventObject.TimeEventType), entry.type))
                     {

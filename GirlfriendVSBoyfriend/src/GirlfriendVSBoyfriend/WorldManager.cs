@@ -162,9 +162,9 @@ namespace GirlfriendVSBoyfriend
             
             dt *= speedFactor;
             boy.Update(dt);
-            if ((int)gameState < (int)GameState.GameOver && boy.position.X < 30)
+            if (gameState < GameState.GameOver && boy.position.X < 30)
                 boy.SetX(30);
-            else if ((int)gameState >= (int)GameState.GameOver && boy.position.X < -50)
+            else if (gameState >= GameState.GameOver && boy.position.X < -50)
                 boy.SetX(-50);
             girl.Update(dt);
 
